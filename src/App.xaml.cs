@@ -215,20 +215,18 @@ namespace Start_GamingAPP
                     //驅動程式要求準備開啟GamingHotkey
                     serviceController.ExecuteCommand(212);
 
-                    // Count caps the wait at 100 rounds of 100 ms. Any exception ends the wait
-                    // without an error.
+                    // The process list is read again each round until GamingHotkey shows up. Count
+                    // caps the wait at 100 rounds of 100 ms. Any exception ends the wait without an
+                    // error.
                     int Count = 0;
                     try
                     {
                         Process[] myProcess = Process.GetProcessesByName("GamingHotkey");
-                        foreach (Process process in myProcess)
+                        while (!myProcess.Any(process => process.Handle != IntPtr.Zero) && Count <= 100)
                         {
-                            if (process.Handle != IntPtr.Zero || Count > 100)
-                            {
-                                break;
-                            }
                             Count++;
                             Thread.CurrentThread.Join(100);
+                            myProcess = Process.GetProcessesByName("GamingHotkey");
                         }
                     }
                     catch

@@ -72,6 +72,11 @@ namespace Start_GamingAPP
             {
                 return "";
             }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
+            }
         }
         /// <summary>
         /// 外部函式 - 完整登錄檔路徑 - 儲存 - 登錄檔ItemValue數值
@@ -104,6 +109,11 @@ namespace Start_GamingAPP
             {
                 return false;
             }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
+            }
         }
         /// <summary>
         /// 外部函式 - 完整登錄檔路徑 - 刪除 - 登錄檔ItemValue
@@ -127,6 +137,11 @@ namespace Start_GamingAPP
             catch (Exception E)
             {
                 return false;
+            }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
             }
         }
 
@@ -152,6 +167,11 @@ namespace Start_GamingAPP
             catch (Exception E)
             {
                 return false;
+            }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
             }
         }
         #endregion
@@ -186,6 +206,11 @@ namespace Start_GamingAPP
             {
                 return "";
             }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
+            }
         }
 
         /// <summary>
@@ -218,6 +243,11 @@ namespace Start_GamingAPP
             {
                 return false;
             }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
+            }
         }
 
         /// <summary>
@@ -241,6 +271,11 @@ namespace Start_GamingAPP
             catch (Exception E)
             {
                 return false;
+            }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
             }
         }
 
@@ -266,6 +301,11 @@ namespace Start_GamingAPP
             catch (Exception E)
             {
                 return false;
+            }
+            finally
+            {
+                // Closes the key that this call opened or created.
+                Registry_Path?.Close();
             }
         }
         #endregion

@@ -221,12 +221,10 @@ namespace Start_GamingAPP
                     int Count = 0;
                     try
                     {
-                        Process[] myProcess = Process.GetProcessesByName("GamingHotkey");
-                        while (!myProcess.Any(process => process.Handle != IntPtr.Zero) && Count <= 100)
+                        while (!Process.GetProcessesByName("GamingHotkey").Any(process => process.Handle != IntPtr.Zero) && Count <= 100)
                         {
                             Count++;
                             Thread.CurrentThread.Join(100);
-                            myProcess = Process.GetProcessesByName("GamingHotkey");
                         }
                     }
                     catch

@@ -78,23 +78,23 @@ namespace Start_GamingAPP
                 //驅動程式啟動成功回應
                 serviceController.ExecuteCommand(208);
 
-                string processeorName = "";
+                string processorName = "";
 
                 //偵測CPU是否為Intel Skylake架構
-                ManagementObjectSearcher searcher_board = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Processor");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Processor");
                 // Each processor entry is checked on its own, and one match is enough to enable
                 // hotkey support.
-                foreach (ManagementObject queryObj_board in searcher_board.Get())
+                foreach (ManagementObject queryObj_processor in searcher.Get())
                 {
-                    if (queryObj_board["ProcessorId"] != null)
+                    if (queryObj_processor["ProcessorId"] != null)
                     {
                         CurrentWorkPath = AppDomain.CurrentDomain.BaseDirectory;
 
-                        string processorId = queryObj_board["ProcessorId"].ToString().Trim().ToUpper();
+                        string processorId = queryObj_processor["ProcessorId"].ToString().Trim().ToUpper();
 
                         // This name is kept for the non-Intel board check below. If no processor
                         // has a ProcessorId, it stays empty and is treated as non-Intel.
-                        processeorName = queryObj_board["Name"].ToString();
+                        processorName = queryObj_processor["Name"].ToString();
 
                         // Compares the four characters that start at index 11 of the trimmed,
                         // upper-cased ProcessorId.
@@ -112,10 +112,10 @@ namespace Start_GamingAPP
                     }
                 }
                 //偵測主機板型號是否支援Hotkey
-                searcher_board = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
+                searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
                 // These board checks only ever set IsSupportHK to true. A processor match from
                 // above is never cleared here.
-                foreach (ManagementObject queryObj_board in searcher_board.Get())
+                foreach (ManagementObject queryObj_board in searcher.Get())
                 {
                     string MB_Product = queryObj_board["Product"].ToString();
 
@@ -157,7 +157,7 @@ namespace Start_GamingAPP
 
                     // Boards whose product contains 7992, 7A or 7B count only when the processor
                     // name lacks "Intel". These matches write no log line.
-                    if (processeorName.IndexOf("Intel") < 0)
+                    if (processorName.IndexOf("Intel") < 0)
                     {
                         if ((MB_Product.IndexOf("7992") >= 0) || (MB_Product.IndexOf("7A") >= 0) || (MB_Product.IndexOf("7B") >= 0))
                         {

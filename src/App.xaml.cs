@@ -313,12 +313,12 @@ namespace Start_GamingAPP
                     {
                         // This file is rewritten on each start that gets this far, and it keeps
                         // only the current user name.
-                        string VistaWin7File = systemPath + "MUN.txt";
+                        string UserNameFile = systemPath + "MUN.txt";
 
                         string[] Username = System.Security.Principal.WindowsIdentity.GetCurrent().Name.Split('\\');
 
                         string User = "";
-                        string UserSID = "";
+                        string UserProcessId = "";
                         //讀取Process('GamingAPP.exe') ID
                         Process[] GamingAPP_MuacProcess = Process.GetProcessesByName("GamingAPP");
 
@@ -332,17 +332,17 @@ namespace Start_GamingAPP
                             {
                                 // An empty result, meaning no value or a failed read, skips the
                                 // process check, so startup continues.
-                                UserSID = Registry.GetKeyValue("", User);
+                                UserProcessId = Registry.GetKeyValue("", User);
 
-                                //判斷此使用者SID是否存在
-                                if (!string.IsNullOrEmpty(UserSID))
+                                //判斷此使用者的Process ID是否存在
+                                if (!string.IsNullOrEmpty(UserProcessId))
                                 {
                                     //讀取目前Process('GamingAPP.exe') ID
 
                                     foreach (Process p in GamingAPP_MuacProcess)
                                     {
                                         //若Process ID相同，則代表此Default登入已有另一個Console存在．需關閉此登入的Console
-                                        if (p.Id.ToString().Equals(UserSID))
+                                        if (p.Id.ToString().Equals(UserProcessId))
                                         {
 
 
@@ -374,12 +374,12 @@ namespace Start_GamingAPP
                                     }
                                 }
                                 //刪除舊的記錄，存入目前使用者名稱
-                                if (File.Exists(VistaWin7File))
-                                    File.Delete(VistaWin7File);
+                                if (File.Exists(UserNameFile))
+                                    File.Delete(UserNameFile);
 
                                 // StreamWriter creates the file fresh in UTF-8 and writes the name
                                 // followed by a line break.
-                                using (StreamWriter outputFile = new StreamWriter(VistaWin7File))
+                                using (StreamWriter outputFile = new StreamWriter(UserNameFile))
                                 {
                                     outputFile.WriteLine(User);
                                 }

@@ -276,7 +276,6 @@ namespace Start_GamingAPP
                 // owns it.
                 if (os_version_Major == 5 || (os_version_Major == 6 && (os_version_Minor == 0 || os_version_Minor == 1)))
                 {
-                    // In this case 0xcc is 204 in decimal, matching the log text.
                     Process[] GamingAPP_MuacProcess = Process.GetProcessesByName("GamingAPP");
                     if (GamingAPP_MuacProcess.Length > 0)
                     {
@@ -299,7 +298,7 @@ namespace Start_GamingAPP
                         serviceController.ExecuteCommand(208);
 
                         //驅動程式通知MUAC要求關閉程式
-                        serviceController.ExecuteCommand(0xcc);
+                        serviceController.ExecuteCommand(204);
 
                         //關閉此程式
                         Environment.Exit(0);
@@ -366,7 +365,7 @@ namespace Start_GamingAPP
                                             serviceController.ExecuteCommand(208);
 
                                             //驅動程式通知MUAC要求關閉程式
-                                            serviceController.ExecuteCommand(0xcc);
+                                            serviceController.ExecuteCommand(204);
                                             //關閉程式
                                             Environment.Exit(0);
                                         }

@@ -234,10 +234,6 @@ namespace Start_GamingAPP
                 }
 
 
-                //CultureInfo
-                //判斷是否為中文語系
-                string currentLCID = Thread.CurrentThread.CurrentCulture.LCID.ToString();
-
                 //判斷程式開啟進入模式debug
                 if (e.Args != null && e.Args.Length == 1 && e.Args[0].Equals("--debug" + DateTime.Now.ToString("MM")))
                 {
